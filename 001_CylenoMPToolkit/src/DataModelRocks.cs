@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Microsoft.EnterpriseManagement.Presentation.DataAccess;
-using Cyleno.MP.Toolkit.Functional;
 
 namespace Cyleno.MP.Toolkit
 {

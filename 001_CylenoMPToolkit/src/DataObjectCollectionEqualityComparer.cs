@@ -16,8 +16,8 @@ namespace Cyleno.MP.Toolkit
 
         public override int GetHashCode(IEnumerable<IDataObject> obj)
         {
-            // The hash is per instance, so equal sequences need not hash the same.
-            return obj.GetHashCode();
+            // Equal sequences have the same count, so the hash comes from it.
+            return obj.Count();
         }
 
         protected override bool EqualsInternal(IEnumerable<IDataObject> left, IEnumerable<IDataObject> right)

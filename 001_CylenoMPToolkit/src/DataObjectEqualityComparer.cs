@@ -16,12 +16,11 @@ namespace Cyleno.MP.Toolkit
         }
 
         /// <summary>
-        /// This hash is reference based while equality is structural, so two equal objects can hash
-        /// differently. Hash-based lookups with this comparer cannot rely on equal hashes.
+        /// Equal objects share a type name, so the hash comes from it.
         /// </summary>
         public override int GetHashCode(IDataObject obj)
         {
-            return obj.GetHashCode();
+            return obj.Type.Name.GetHashCode();
         }
 
         protected override bool EqualsInternal(IDataObject left, IDataObject right)

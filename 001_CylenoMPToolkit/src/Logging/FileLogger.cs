@@ -157,7 +157,6 @@ namespace Cyleno.MP.Toolkit.Logging
             try
             {
                 // Keeps the last four digits, zero-padded: 123456 gives "3456" and 7 gives "0007".
-                // The output line still uses the raw threadId.
                 string tidValue = Convert.ToString(threadId % 10000);
                 while (tidValue.Length < 4)
                     tidValue = "0" + tidValue;
@@ -179,10 +178,10 @@ namespace Cyleno.MP.Toolkit.Logging
                 while (category.Length < 5)
                     category += " ";
 
-                // Example: "2024-01-02 03:04:05.678 [7] *++Cat   text"; with no indicator the
+                // Example: "2024-01-02 03:04:05.678 [0007] *++Cat   text"; with no indicator the
                 // category follows the space directly.
                 result = string.Format("{0} [{1}] {2}{3} {4}",
-                    new object[] { timestamp.ToString("yyyy-MM-dd HH:mm:ss.fff"), threadId, indicator ?? string.Empty, category, message });
+                    new object[] { timestamp.ToString("yyyy-MM-dd HH:mm:ss.fff"), tidValue, indicator ?? string.Empty, category, message });
             }
             catch (Exception ex)
             {
