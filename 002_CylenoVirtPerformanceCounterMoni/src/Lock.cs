@@ -18,8 +18,7 @@ namespace Cyleno.Virt.PerformanceCounterMonitor
                 enter = inlock.TryEnterReadLock(timeout);
                 if (!enter && timeout > 0)
                 {
-                    // The message says WriteLock even though this is the read path.
-                    var exception = new Exception("TryEnterWriteLock timeout.");
+                    var exception = new Exception("TryEnterReadLock timeout.");
                     throw exception;
                 }
             }

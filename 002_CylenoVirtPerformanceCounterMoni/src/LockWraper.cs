@@ -29,7 +29,7 @@ namespace Cyleno.Virt.PerformanceCounterMonitor
         /// If acquiring throws, no object is created and Dispose never runs, so no lock is left
         /// held.
         /// </summary>
-        public ReadLock(ReaderWriterLockSlim inlock, int timeout) : base(inlock)
+        public ReadLock(ReaderWriterLockSlim inlock, int timeout = -1) : base(inlock)
         {
             Lock.ReadLock(inlock, timeout);           
         }
@@ -46,7 +46,7 @@ namespace Cyleno.Virt.PerformanceCounterMonitor
     /// </summary>
     public class WriteLock : LockWraper
     {
-        public WriteLock(ReaderWriterLockSlim inlock, int timeout) : base(inlock)
+        public WriteLock(ReaderWriterLockSlim inlock, int timeout = -1) : base(inlock)
         {
             Lock.WriteLock(inlock, timeout);
         }

@@ -148,12 +148,11 @@ namespace Cyleno.Virt.PerformanceCounterMonitor.Monitor
                             instanceEntity.Cpu = Math.Round(instanceEntity.Cpu + value / _hostLogicalProcNumber, 1);
                         }
 
-                        // When total and host memory differ, each machine's CPU is added into the
-                        // host CPU. The running per-machine total is added after every processor,
-                        // so earlier processors are counted more than once.
-                        if (Math.Abs(_totalMemTotal - _hostMemTotal) != 0)
+                        // When total and host memory differ, each virtual processor's share is
+                        // also added into the host CPU, once.
+                        if (Math.Abs(_totalMemTotal - _hostMemTotal) != 0 && _hostLogicalProcNumber > 0)
                         {
-                            _host.Cpu += instanceEntity.Cpu;
+                            _host.Cpu = Math.Round(_host.Cpu + value / _hostLogicalProcNumber, 1);
                         }
 
                         instanceEntity.CpuCount += 1;
