@@ -20,7 +20,11 @@ namespace Cyleno.Virt.PerformanceCounterMonitor
 
         private readonly string _hostName;
 
-        private readonly ReaderWriterLockSlim _lock = new ReaderWriterLockSlim(LockRecursionPolicy.NoRecursion);
+        /// <summary>
+        /// Held for writing across a whole add or remove, so the map and its counter sets change
+        /// one caller at a time; Path takes it again inside, hence the recursion.
+        /// </summary>
+        private readonly ReaderWriterLockSlim _lock = new ReaderWriterLockSlim(LockRecursionPolicy.SupportsRecursion);
 
         private Dictionary<string, HashSet<ICounter>> _path = new Dictionary<string, HashSet<ICounter>>();
 
@@ -62,6 +66,7 @@ namespace Cyleno.Virt.PerformanceCounterMonitor
         {
             try
             {
+                using var change = new WriteLock(_lock);
                 var paths = Path;
 
                 if (paths.TryGetValue(path, out var counters))
@@ -120,6 +125,7 @@ namespace Cyleno.Virt.PerformanceCounterMonitor
         {
             try
             {
+                using var change = new WriteLock(_lock);
                 var paths = Path;
                 if (paths.TryGetValue(path, out var counters))
                 {
