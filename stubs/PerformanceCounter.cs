@@ -45,7 +45,7 @@ namespace System.Diagnostics
         }
     }
 
-    public sealed class PerformanceCounter
+    public sealed class PerformanceCounter : IDisposable
     {
         private readonly string _categoryName;
 
@@ -74,6 +74,11 @@ namespace System.Diagnostics
             }
 
             return float.Parse(fields[3], CultureInfo.InvariantCulture);
+        }
+
+        // Nothing to release: each reading opens the host's file afresh.
+        public void Dispose()
+        {
         }
     }
 }

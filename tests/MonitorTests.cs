@@ -78,6 +78,8 @@ namespace Cyleno.Tests
             helper.JustGetValue("Processor Information", "Processor Frequency", CounterType.HostCpuCores);
             helper.AddCounter("Processor", "% Processor Time", CounterType.HostCpu);
             helper.AddCounter("Hyper-V Dynamic Memory Balancer", "Available Memory", CounterType.HostMemory);
+            // Added again, as a caller does each cycle: _Total is known by now, so nothing is added.
+            helper.AddCounter("Processor", "% Processor Time", CounterType.HostCpu);
 
             Assert.Equal((32, 2400, 1, 2), (monitor.HostMemory, monitor.HostCpuFrq, monitor.HostCpuCores, monitor.HostLogicalCoresNumber));
             var host = Sample(helper)["HOST"];

@@ -351,7 +351,7 @@ namespace Cyleno.Virt.PerformanceCounterMonitor.Monitor
 
                     // Uses the first counter's name for every matching counter, and only the last
                     // reading is returned.
-                    var performanceCounter = new PerformanceCounter(categoryName, counter.CounterName, total, machineName) {MachineName = machineName};
+                    using var performanceCounter = new PerformanceCounter(categoryName, counter.CounterName, total, machineName) {MachineName = machineName};
                     val =  performanceCounter.NextValue();
                 }
             }
@@ -368,7 +368,7 @@ namespace Cyleno.Virt.PerformanceCounterMonitor.Monitor
             var total = newInstanceNames.FirstOrDefault(v => v == "_Total");
 
             var counter = counters.OfType<Counter>().FirstOrDefault();
-            if (counter != null)
+            if (counter != null && total != null)
             {
                 var getCounter = from c in counters.OfType<Counter>().Where(c => c != null && c.Type == ctype) select c;
                 foreach (var c in getCounter)
@@ -419,6 +419,7 @@ namespace Cyleno.Virt.PerformanceCounterMonitor.Monitor
                             foreach (var performanceCounter in new HashSet<PerformanceCounter>(count.PerfCounter).Where(pc => removedInstanceNames.Contains(pc.InstanceName)))
                             {
                                 count.PerfCounter.Remove(performanceCounter);
+                                performanceCounter.Dispose();
                             }
                         }
                     }
@@ -502,9 +503,8 @@ namespace Cyleno.Virt.PerformanceCounterMonitor.Monitor
         #region properties
 
         /// <summary>
-        /// Adds the host entry to the shared map every time it is read; a repeated read adds
-        /// another copy under a count-prefixed key. Callers therefore see the host once per read so
-        /// far.
+        /// Adds the host entry to a copy of the map, so each read shows it once and the stored map
+        /// never holds it; only a machine already named HOST puts it under a count-prefixed key.
         /// </summary>
         public Dictionary<string, InstanceEntity> InstanceEntityValue
         {
