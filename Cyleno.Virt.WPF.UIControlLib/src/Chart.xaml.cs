@@ -1,15 +1,12 @@
 using System;
-using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.Composition;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using System.Windows.Threading;
 using Cyleno.MP.Toolkit.Logging;
 
 namespace Cyleno.Virt.WPF.UIControlLib
@@ -73,14 +70,10 @@ namespace Cyleno.Virt.WPF.UIControlLib
                 pl3.Fill = new SolidColorBrush(Color.FromArgb(125, 247, 243, 247));
                 pl4.Fill = new SolidColorBrush(Color.FromArgb(125, 255, 243, 239));
 
-                Color color1 = new Color {A = 255, R = 16, G = 125, B = 189};
-                Y1Color = new SolidColorBrush(color1);
-                Color color2 = new Color {A = 255, R = 16, G = 125, B = 189};
-                Y2Color = new SolidColorBrush(color2);
-                Color color3 = new Color {A = 255, R = 222, G = 235, B = 247};
-                _gridcolor = new SolidColorBrush(color3);
-                Color color4 = new Color {A = 255, R = 16, G = 125, B = 189};
-                _bordercolor = new SolidColorBrush(color4);
+                Y1Color = new SolidColorBrush(new Color {A = 255, R = 16, G = 125, B = 189});
+                Y2Color = new SolidColorBrush(new Color {A = 255, R = 16, G = 125, B = 189});
+                _gridcolor = new SolidColorBrush(new Color {A = 255, R = 222, G = 235, B = 247});
+                _bordercolor = new SolidColorBrush(new Color {A = 255, R = 16, G = 125, B = 189});
             }
             catch (Exception ex)
             {
@@ -105,28 +98,28 @@ namespace Cyleno.Virt.WPF.UIControlLib
                 lock (_lock)
                 {
                     if(_count == 3) {_count = 0;}
-                    // This needs at least one vertical line from DrowGrid. With none, the index
+                    // This needs at least one vertical line from DrawGrid. With none, the index
                     // throws and the call only logs.
-                    Line line = _vLines.ToList()[0];
+                    Line firstLine = _vLines[0];
                     // At width 240, a line at 30 moves to 18, then 6, and is removed on the next
                     // step.
-                    if (line.X1 - _decrement <= 0)
+                    if (firstLine.X1 - _decrement <= 0)
                     {
-                        _vLines.Remove(line);
+                        _vLines.Remove(firstLine);
 
-                        canvas.Children.Remove(line);
+                        canvas.Children.Remove(firstLine);
                     }
-                    foreach (Line line1 in _vLines)
+                    foreach (Line vLine in _vLines)
                     {
-                        line1.X1 = line1.X1 - _decrement;
-                        line1.X2 = line1.X2 - _decrement;
+                        vLine.X1 = vLine.X1 - _decrement;
+                        vLine.X2 = vLine.X2 - _decrement;
                     }
                     _lastVLine = _vLines.Last();
                     // A new line is appended one grid step to the right of the last once the gap
                     // opens. At width 240 this happens when the last line is below 210.
                     if (_lastVLine.X1 < FWidth - _gridDecrement)
                     {
-                        Line line2 = new Line
+                        Line newLine = new Line
                                          {
                                              X1 = _gridDecrement + _lastVLine.X1,
                                              X2 = _gridDecrement + _lastVLine.X2,
@@ -138,8 +131,8 @@ namespace Cyleno.Virt.WPF.UIControlLib
                                              Stroke = new SolidColorBrush(Color.FromArgb(_gridcolor.Color.A, _gridcolor.Color.R, _gridcolor.Color.G, _gridcolor.Color.B))
                                          };
 
-                        canvas.Children.Add(line2);
-                        _vLines.Add(line2);
+                        canvas.Children.Add(newLine);
+                        _vLines.Add(newLine);
                     }
                 }
             }
@@ -153,7 +146,7 @@ namespace Cyleno.Virt.WPF.UIControlLib
             }
         }
 
-        private void DrowGrid()
+        private void DrawGrid()
         {
             try
             {
@@ -164,7 +157,7 @@ namespace Cyleno.Virt.WPF.UIControlLib
                     // 240.
                     for (int i = 1; i <= _gridNumber; i++)
                     {
-                        Line line1 = new Line
+                        Line vLine = new Line
                                          {
                                              X1 = _gridDecrement * i,
                                              X2 = _gridDecrement * i,
@@ -175,27 +168,27 @@ namespace Cyleno.Virt.WPF.UIControlLib
                                              StrokeThickness = 1,
                                              Stroke = new SolidColorBrush(Color.FromArgb(_gridcolor.Color.A, _gridcolor.Color.R, _gridcolor.Color.G, _gridcolor.Color.B))
                                          };
-                        canvas.Children.Add(line1);
-                        _vLines.Add(line1);
+                        canvas.Children.Add(vLine);
+                        _vLines.Add(vLine);
                     }
                     _lastVLine = _vLines.Last();
                 }
                 else
                 {
-                    foreach (Line line2 in _vLines)
+                    foreach (Line vLine in _vLines)
                     {
                         // Lines keep their relative place across a resize: going from width 240 to
                         // 480 moves a line at 90 to 180. They are added back because SizeChanged
                         // cleared the canvas.
-                        line2.X1 = line2.X1*FWidth/_oldfWidth;
-                        line2.X2 = line2.X2*FWidth/_oldfWidth;
+                        vLine.X1 = vLine.X1*FWidth/_oldfWidth;
+                        vLine.X2 = vLine.X2*FWidth/_oldfWidth;
 
                         // The 0.5 inset keeps the 1-pixel stroke inside the clipped canvas instead
                         // of half cut off at the edges.
-                        line2.Y1 = FHeight - 0.5;
-                        line2.Y2 = 0.5;
+                        vLine.Y1 = FHeight - 0.5;
+                        vLine.Y2 = 0.5;
 
-                        canvas.Children.Add(line2);
+                        canvas.Children.Add(vLine);
                     }
                     _lastVLine = _vLines.Last();
                 }
@@ -204,7 +197,7 @@ namespace Cyleno.Virt.WPF.UIControlLib
                 _hLines = new List<Line>();
                 for (int i = 0; i < 10; i++)
                 {
-                    Line line = new Line
+                    Line hLine = new Line
                                     {
                                         X1 = 0,
                                         X2 = FWidth,
@@ -215,8 +208,8 @@ namespace Cyleno.Virt.WPF.UIControlLib
                                         StrokeThickness = 1,
                                         Stroke = new SolidColorBrush(Color.FromArgb(_gridcolor.Color.A, _gridcolor.Color.R, _gridcolor.Color.G, _gridcolor.Color.B))
                                     };
-                    canvas.Children.Add(line);
-                    _hLines.Add(line);
+                    canvas.Children.Add(hLine);
+                    _hLines.Add(hLine);
                 }
             }
             catch (Exception ex)
@@ -225,7 +218,7 @@ namespace Cyleno.Virt.WPF.UIControlLib
             }
         }
 
-        private void DrowBorder()
+        private void DrawBorder()
         {
             try
             {
@@ -247,10 +240,10 @@ namespace Cyleno.Virt.WPF.UIControlLib
             }
         }
 
-        private void ReDrowCanvas()
+        private void RedrawCanvas()
         {
-            DrowGrid();
-            DrowBorder();
+            DrawGrid();
+            DrawBorder();
 
             RecalculateLine(ref _chart1Point, pl1, new SolidColorBrush(Color.FromArgb(255, Y1Color.Color.R, Y1Color.Color.G, Y1Color.Color.B)));
             RecalculateLine(ref _chart2Point, pl2, new SolidColorBrush(Color.FromArgb(255, Y2Color.Color.R, Y2Color.Color.G, Y2Color.Color.B)));
@@ -273,15 +266,15 @@ namespace Cyleno.Virt.WPF.UIControlLib
                     i++;
                 }
                 // Twenty-one points span 20 steps, so the oldest lands at X = 0. It is moved to X
-                // = 1 to match the placement used in GetValue.
+                // = 1 to match the placement used in AddValue.
                 if (list.Count == 21)
                 {
                     if (list[0].X < 0.5)
                     {
-                        Point point1 = list[0];
-                        point1.Offset(1, 0);
+                        Point oldest = list[0];
+                        oldest.Offset(1, 0);
                         list.Remove(list[0]);
-                        list.Insert(0, point1);
+                        list.Insert(0, oldest);
                     }
                 }
                 // The field now refers to list itself, so the baseline points added below must be
@@ -292,8 +285,7 @@ namespace Cyleno.Virt.WPF.UIControlLib
                     list.Insert(0, new Point(list[0].X, 0));
                     list.Add(new Point(list[list.Count - 1].X, 0));
                 }
-                PointCollection collection = new PointCollection(list);
-                pl.Points = collection;
+                pl.Points = new PointCollection(list);
                 pl.Stroke = brush;
                 if (list.Count > 0)
                 {
@@ -307,7 +299,7 @@ namespace Cyleno.Virt.WPF.UIControlLib
             }
         }
 
-        private void GetValue(double value, List<Point> chartPoint, Brush brush, Polygon pl)
+        private void AddValue(double value, List<Point> chartPoint, Brush brush, Polygon pl)
         {
             try
             {
@@ -317,23 +309,22 @@ namespace Cyleno.Virt.WPF.UIControlLib
                     // draws above the grid and the other series.
                     canvas.Children.Remove(pl);
 
-                    double d = value;
                     // For example, value 50, scale 100 and height 200 give d = 100. Only the top
                     // is clamped, so values above the scale draw at full height.
-                    d = d/_yScale*FHeight;
+                    double d = value/_yScale*FHeight;
                     if (d > FHeight)
                     {
                         d = FHeight;
                     }
                     // The new value enters at the right edge. Y is negative so that it lies above
                     // the Y = 0 baseline points added below.
-                    Point point1 = new Point(FWidth, -d);
+                    Point newPoint = new Point(FWidth, -d);
                     int i = 0;
                     // The loop walks a copied array, so removing from chartPoint does not disturb
                     // the enumeration.
-                    Point[] pointArray1 = new Point[chartPoint.Count];
-                    chartPoint.CopyTo(pointArray1);
-                    foreach (Point point in pointArray1)
+                    Point[] points = new Point[chartPoint.Count];
+                    chartPoint.CopyTo(points);
+                    foreach (Point point in points)
                     {
                         // A point is kept while its rounded X is at least one step. At width 240
                         // with step 12, the point at 12 moves to 0 and is set to 1, then is
@@ -364,16 +355,15 @@ namespace Cyleno.Virt.WPF.UIControlLib
                         }
                         i++;
                     }
-                    chartPoint.Add(point1);
+                    chartPoint.Add(newPoint);
                     // Baseline points at both ends close the shape down to Y = 0, so the fill
                     // reaches the bottom.
                     chartPoint.Insert(0, new Point(chartPoint[0].X, 0));
                     chartPoint.Add(new Point(chartPoint[chartPoint.Count - 1].X, 0));
                     if (pl != null)
                     {
-                        PointCollection collection = new PointCollection(chartPoint);
                         pl.StrokeThickness = 1;
-                        pl.Points = collection;
+                        pl.Points = new PointCollection(chartPoint);
                         pl.Stroke = brush;
                         pl.SnapsToDevicePixels = true;
                         pl.StrokeStartLineCap = PenLineCap.Round;
@@ -400,10 +390,10 @@ namespace Cyleno.Virt.WPF.UIControlLib
 
         public void MoveGrid()
         {
-            // The grid scrolls by the same step that GetValue shifts points. This is not
+            // The grid scrolls by the same step that AddValue shifts points. This is not
             // dispatched, so call it on the UI thread.
             MakeGridDelta();
-            DrowBorder();
+            DrawBorder();
         }
 
         public SolidColorBrush ChartGridColor
@@ -426,11 +416,10 @@ namespace Cyleno.Virt.WPF.UIControlLib
             {
                 if (_chart1Point.Count != 0)
                 {
-                    // This inverts the scaling in GetValue: Y = -100 with height 200 and scale 100
+                    // This inverts the scaling in AddValue: Y = -100 with height 200 and scale 100
                     // returns 50. It uses the current height and scale, and returns NaN before any
                     // value arrives.
-                    double chart1Point = -(_chart1Point[_chart1Point.Count - 1].Y/FHeight)*_yScale;
-                    return chart1Point;
+                    return -(_chart1Point[_chart1Point.Count - 1].Y/FHeight)*_yScale;
                 }
                 return double.NaN;
             }
@@ -439,9 +428,9 @@ namespace Cyleno.Virt.WPF.UIControlLib
                 try
                 {
 
-                    // Dispatcher.Invoke runs GetValue on the UI thread and blocks the caller until
+                    // Dispatcher.Invoke runs AddValue on the UI thread and blocks the caller until
                     // it finishes, so values can be set from worker threads.
-                    Dispatcher.Invoke(() => GetValue(value, _chart1Point, new SolidColorBrush(Color.FromArgb(255, Y1Color.Color.R, Y1Color.Color.G, Y1Color.Color.B)), pl1));
+                    Dispatcher.Invoke(() => AddValue(value, _chart1Point, new SolidColorBrush(Color.FromArgb(255, Y1Color.Color.R, Y1Color.Color.G, Y1Color.Color.B)), pl1));
                 }
                 catch (Exception ex)
                 {
@@ -459,11 +448,10 @@ namespace Cyleno.Virt.WPF.UIControlLib
                     // Unlike the single-value setters, this is not dispatched and must run on the
                     // UI thread. Each entry shifts the series by one step, the same as a separate
                     // Chart1Points set.
-                    List<double> doubles = new List<double>(value);
-                    foreach (double d1 in doubles)
+                    List<double> values = new List<double>(value);
+                    foreach (double d in values)
                     {
-                        double d = d1;
-                        GetValue(d, _chart1Point, new SolidColorBrush(Color.FromArgb(255, Y1Color.Color.R, Y1Color.Color.G, Y1Color.Color.B)), pl1);
+                        AddValue(d, _chart1Point, new SolidColorBrush(Color.FromArgb(255, Y1Color.Color.R, Y1Color.Color.G, Y1Color.Color.B)), pl1);
                     }
                 }
                 catch (Exception ex)
@@ -519,8 +507,7 @@ namespace Cyleno.Virt.WPF.UIControlLib
             {
                 if (_chart2Point.Count != 0)
                 {
-                    double chart2Point = -(_chart2Point[_chart2Point.Count - 1].Y/FHeight)*_yScale;
-                    return chart2Point;
+                    return -(_chart2Point[_chart2Point.Count - 1].Y/FHeight)*_yScale;
                 }
                 return double.NaN;
             }
@@ -529,7 +516,7 @@ namespace Cyleno.Virt.WPF.UIControlLib
                 try
                 {
 
-                    Dispatcher.Invoke(() => GetValue(value, _chart2Point, new SolidColorBrush(Color.FromArgb(255, Y2Color.Color.R, Y2Color.Color.G, Y2Color.Color.B)), pl2));
+                    Dispatcher.Invoke(() => AddValue(value, _chart2Point, new SolidColorBrush(Color.FromArgb(255, Y2Color.Color.R, Y2Color.Color.G, Y2Color.Color.B)), pl2));
                 }
                 catch (Exception ex)
                 {
@@ -544,8 +531,7 @@ namespace Cyleno.Virt.WPF.UIControlLib
             {
                 if (_chart3Point.Count != 0)
                 {
-                    double chart3Point = -(_chart3Point[_chart3Point.Count - 1].Y/FHeight)*_yScale;
-                    return chart3Point;
+                    return -(_chart3Point[_chart3Point.Count - 1].Y/FHeight)*_yScale;
                 }
                 return double.NaN;
             }
@@ -553,7 +539,7 @@ namespace Cyleno.Virt.WPF.UIControlLib
             {
                 try
                 {
-                    Dispatcher.Invoke(() => GetValue(value, _chart3Point, new SolidColorBrush(Color.FromArgb(255, 148, 40, 181)), pl3));
+                    Dispatcher.Invoke(() => AddValue(value, _chart3Point, new SolidColorBrush(Color.FromArgb(255, 148, 40, 181)), pl3));
                 }
                 catch (Exception ex)
                 {
@@ -567,8 +553,7 @@ namespace Cyleno.Virt.WPF.UIControlLib
             {
                 if (_chart4Point.Count != 0)
                 {
-                    double chart4Point = -(_chart4Point[_chart4Point.Count - 1].Y/FHeight)*_yScale;
-                    return chart4Point;
+                    return -(_chart4Point[_chart4Point.Count - 1].Y/FHeight)*_yScale;
                 }
                 return double.NaN;
             }
@@ -576,7 +561,7 @@ namespace Cyleno.Virt.WPF.UIControlLib
             {
                 try
                 {
-                    Dispatcher.Invoke(() => GetValue(value, _chart4Point, new SolidColorBrush(Color.FromArgb(255, 165, 77, 0)), pl4));
+                    Dispatcher.Invoke(() => AddValue(value, _chart4Point, new SolidColorBrush(Color.FromArgb(255, 165, 77, 0)), pl4));
                 }
                 catch (Exception ex)
                 {
@@ -590,7 +575,7 @@ namespace Cyleno.Virt.WPF.UIControlLib
             get { return _yScale; }
             set
             {
-                // Zero or negative scales are ignored, so GetValue never divides by zero. Stored
+                // Zero or negative scales are ignored, so AddValue never divides by zero. Stored
                 // points keep their pixel height.
                 if (value > 0)
                 {
@@ -843,7 +828,7 @@ namespace Cyleno.Virt.WPF.UIControlLib
             lock (_lock)
             {
                 // Sizes are set before the redraw because the setters save the previous values
-                // that DrowGrid and RecalculateLine scale by.
+                // that DrawGrid and RecalculateLine scale by.
                 FHeight = row2.ActualHeight;
                 FWidth = col1.ActualWidth;
                 try
@@ -864,7 +849,7 @@ namespace Cyleno.Virt.WPF.UIControlLib
                 {
                     Logger.WriteLine(ex.ToString());
                 }
-                ReDrowCanvas();
+                RedrawCanvas();
             }
         }
     }
