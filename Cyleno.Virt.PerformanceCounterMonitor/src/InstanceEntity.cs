@@ -36,7 +36,7 @@ namespace Cyleno.Virt.PerformanceCounterMonitor
         {
             get
             {
-                using (new ReadLock(_lockCpu, -1))
+                using (new ReadLock(_lockCpu, Timeout.Infinite))
                 {
                     // A copy is returned, so changing the list never changes the stored history;
                     // the setter must be used to store it.
@@ -45,7 +45,7 @@ namespace Cyleno.Virt.PerformanceCounterMonitor
             }
             set
             {
-                using (new WriteLock(_lockCpu, -1))
+                using (new WriteLock(_lockCpu, Timeout.Infinite))
                 {
                     // A null assignment is ignored, so the history can never be cleared to null.
                     if (value != null)
@@ -60,14 +60,14 @@ namespace Cyleno.Virt.PerformanceCounterMonitor
         {
             get
             {
-                using (new ReadLock(_lockMemory, -1))
+                using (new ReadLock(_lockMemory, Timeout.Infinite))
                 {
                     return _memoryArray == null ? new List<double>() : new List<double>(_memoryArray);
                 }
             }
             set
             {
-                using (new WriteLock(_lockMemory, -1))
+                using (new WriteLock(_lockMemory, Timeout.Infinite))
                 {
                     if (value != null)
                     {

@@ -18,8 +18,7 @@ namespace Cyleno.Virt.PerformanceCounterMonitor
                 enter = inlock.TryEnterReadLock(timeout);
                 if (!enter && timeout > 0)
                 {
-                    var exception = new Exception("TryEnterReadLock timeout.");
-                    throw exception;
+                    throw new Exception("TryEnterReadLock timeout.");
                 }
             }
         }
@@ -37,8 +36,7 @@ namespace Cyleno.Virt.PerformanceCounterMonitor
                 enter = inlock.TryEnterWriteLock(timeout);
                 if (!enter && timeout > 0)
                 {
-                    var exception = new Exception("TryEnterWriteLock timeout.");
-                    throw exception;
+                    throw new Exception("TryEnterWriteLock timeout.");
                 }
             }
         }

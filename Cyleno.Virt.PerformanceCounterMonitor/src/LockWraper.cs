@@ -21,7 +21,7 @@ namespace Cyleno.Virt.PerformanceCounterMonitor
 
     /// <summary>
     ///     Implements lock for read. Usage:
-    ///     using(ReadLock re = new ReadLock(_lock, -1)){}
+    ///     using(ReadLock re = new ReadLock(_lock, Timeout.Infinite)){}
     /// </summary>
     public class ReadLock : LockWraper
     {
@@ -29,7 +29,7 @@ namespace Cyleno.Virt.PerformanceCounterMonitor
         /// If acquiring throws, no object is created and Dispose never runs, so no lock is left
         /// held.
         /// </summary>
-        public ReadLock(ReaderWriterLockSlim inlock, int timeout = -1) : base(inlock)
+        public ReadLock(ReaderWriterLockSlim inlock, int timeout = Timeout.Infinite) : base(inlock)
         {
             Lock.ReadLock(inlock, timeout);           
         }
@@ -42,11 +42,11 @@ namespace Cyleno.Virt.PerformanceCounterMonitor
 
     /// <summary>
     ///     Implements lock for put/change arrow. Usage:
-    ///     using(WriteLock re = new WriteLock(_lock, -1)){}
+    ///     using(WriteLock re = new WriteLock(_lock, Timeout.Infinite)){}
     /// </summary>
     public class WriteLock : LockWraper
     {
-        public WriteLock(ReaderWriterLockSlim inlock, int timeout = -1) : base(inlock)
+        public WriteLock(ReaderWriterLockSlim inlock, int timeout = Timeout.Infinite) : base(inlock)
         {
             Lock.WriteLock(inlock, timeout);
         }

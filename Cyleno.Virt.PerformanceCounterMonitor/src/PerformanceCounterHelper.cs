@@ -43,14 +43,14 @@ namespace Cyleno.Virt.PerformanceCounterMonitor
         {
             get
             {
-                using (new ReadLock(_lock, -1))
+                using (new ReadLock(_lock, Timeout.Infinite))
                 {
                     return new Dictionary<string, HashSet<ICounter>>(_path);
                 }
             }
             set
             {
-                using (new WriteLock(_lock, -1))
+                using (new WriteLock(_lock, Timeout.Infinite))
                 {
                     _path = value;
                 }
@@ -106,9 +106,9 @@ namespace Cyleno.Virt.PerformanceCounterMonitor
         {
             try
             {
-                var oldCounters = new HashSet<ICounter>();
-                oldCounters.Add(new Counter { Path = path, CounterName = counterName, Type = counterType });
-                _monitor.MakePerfCountersForPath(path, _hostName, oldCounters, counterType);
+                var counters = new HashSet<ICounter>();
+                counters.Add(new Counter { Path = path, CounterName = counterName, Type = counterType });
+                _monitor.MakePerfCountersForPath(path, _hostName, counters, counterType);
             }
             catch (Exception e)
             {
@@ -193,7 +193,7 @@ namespace Cyleno.Virt.PerformanceCounterMonitor
 
                 if (_monitor.InstanceEntityValue != null)
                 {
-                    instanceEntityValue = _monitor.InstanceEntityValue.Values.ToList().Select(ie => ie.Clone()).ToList();
+                    instanceEntityValue = _monitor.InstanceEntityValue.Values.Select(ie => ie.Clone()).ToList();
                 }
             }
             catch (Exception e)

@@ -77,7 +77,7 @@ namespace Cyleno.Virt.PerformanceCounterMonitor.Monitor
             {
                 // Only Counter instances whose type matches are read. A counter whose PerfCounter
                 // is still null makes SelectMany throw before the loop's try block.
-                var perfCounters = paths.Values.SelectMany(counter => counter.OfType<Counter>().Where(c => c != null && c.Type == ctype)).SelectMany(c => c.PerfCounter);
+                var perfCounters = paths.Values.SelectMany(counters => counters.OfType<Counter>().Where(c => c != null && c.Type == ctype)).SelectMany(c => c.PerfCounter);
 
                 foreach (var pc in perfCounters)
                 {
@@ -242,26 +242,26 @@ namespace Cyleno.Virt.PerformanceCounterMonitor.Monitor
         {
             HashSet<ICounter> newCounters = new HashSet<ICounter>();
             HashSet<string> newInstanceNames = new HashSet<string>();
-            HashSet<string> exitInstanceNames = new HashSet<string>();
+            HashSet<string> existingInstanceNames = new HashSet<string>();
             HashSet<string> removedInstanceNames = new HashSet<string>();
-            var categoriesInstancies = _perfToken.GetCollectionByType(PerfTokenTypes.Instanc) as Dictionary<string, HashSet<string>>;
+            var categoriesInstances = _perfToken.GetCollectionByType(PerfTokenTypes.Instanc) as Dictionary<string, HashSet<string>>;
 
-            if (!string.IsNullOrEmpty(machineName) && categoriesInstancies != null)
+            if (!string.IsNullOrEmpty(machineName) && categoriesInstances != null)
             {
                 // State is keyed by category name plus type, so one category read as two types
                 // keeps separate instance lists.
-                if (!categoriesInstancies.ContainsKey(categoryName + ctype))
+                if (!categoriesInstances.ContainsKey(categoryName + ctype))
                 {
-                    categoriesInstancies[categoryName + ctype] = new HashSet<string>();
+                    categoriesInstances[categoryName + ctype] = new HashSet<string>();
                 }
 
                 var instanceNames = new HashSet<string>(InstanceNames(categoryName, ctype.ToString(), machineName));
 
                 foreach (var name in instanceNames)
                 {
-                    if (categoriesInstancies[categoryName + ctype].Contains(name))
+                    if (categoriesInstances[categoryName + ctype].Contains(name))
                     {
-                        exitInstanceNames.Add(name);
+                        existingInstanceNames.Add(name);
                     }
                     else
                     {
@@ -269,7 +269,7 @@ namespace Cyleno.Virt.PerformanceCounterMonitor.Monitor
                     }
                 }
 
-                foreach (var name in categoriesInstancies[categoryName + ctype].Where(name => !instanceNames.Contains(name)))
+                foreach (var name in categoriesInstances[categoryName + ctype].Where(name => !instanceNames.Contains(name)))
                 {
                     removedInstanceNames.Add(name);
                 }
@@ -294,11 +294,11 @@ namespace Cyleno.Virt.PerformanceCounterMonitor.Monitor
                     case CounterType.HostTotalMemory:
                         // Returns before the instance list is saved, so these types rescan every
                         // instance on every call.
-                        _hostMemTotal = JustGetValueFormTotal(categoryName, machineName, counters, ctype, newInstanceNames) / 1024;
+                        _hostMemTotal = JustGetValueFromTotal(categoryName, machineName, counters, ctype, newInstanceNames) / 1024;
                         return;
 
                     case CounterType.HostCpuFrq:
-                        _hostCpuFrq = JustGetValueFormTotal(categoryName, machineName, counters, ctype, newInstanceNames);
+                        _hostCpuFrq = JustGetValueFromTotal(categoryName, machineName, counters, ctype, newInstanceNames);
                         return;
 
                     case CounterType.HostCpuCores:
@@ -327,14 +327,14 @@ namespace Cyleno.Virt.PerformanceCounterMonitor.Monitor
                         break;
                 }
 
-                categoriesInstancies[categoryName + ctype] = new HashSet<string>(instanceNames);
-                _perfToken.SetCollectionByType(PerfTokenTypes.Instanc, categoriesInstancies);
+                categoriesInstances[categoryName + ctype] = new HashSet<string>(instanceNames);
+                _perfToken.SetCollectionByType(PerfTokenTypes.Instanc, categoriesInstances);
             }
 
             PutResult(categoryName, ctype, newCounters, removedInstanceNames);
         }
 
-        private static float JustGetValueFormTotal(string categoryName, string machineName, HashSet<ICounter> counters, CounterType ctype, IEnumerable<string> newInstanceNames)
+        private static float JustGetValueFromTotal(string categoryName, string machineName, HashSet<ICounter> counters, CounterType ctype, IEnumerable<string> newInstanceNames)
         {
             var val = float.NaN;
             // If there is no _Total instance, the null passed as the instance name makes the
@@ -406,19 +406,19 @@ namespace Cyleno.Virt.PerformanceCounterMonitor.Monitor
                 }
                 else
                 {
-                    foreach (var count in nCounters.Where(count => count.Type == ctype))
+                    foreach (var counter in nCounters.Where(counter => counter.Type == ctype))
                     {
-                        tmCounters[categoryName].Add(count);
+                        tmCounters[categoryName].Add(counter);
                     }
 
                     if (removedInstanceNames.Count > 0)
                     {
-                        foreach (var count in tmCounters[categoryName].OfType<Counter>().Where(count => count != null && count.Type == ctype))
+                        foreach (var counter in tmCounters[categoryName].OfType<Counter>().Where(counter => counter != null && counter.Type == ctype))
                         {
                             // Iterates over a copy because the set is modified inside the loop.
-                            foreach (var performanceCounter in new HashSet<PerformanceCounter>(count.PerfCounter).Where(pc => removedInstanceNames.Contains(pc.InstanceName)))
+                            foreach (var performanceCounter in new HashSet<PerformanceCounter>(counter.PerfCounter).Where(pc => removedInstanceNames.Contains(pc.InstanceName)))
                             {
-                                count.PerfCounter.Remove(performanceCounter);
+                                counter.PerfCounter.Remove(performanceCounter);
                                 performanceCounter.Dispose();
                             }
                         }
@@ -521,8 +521,7 @@ namespace Cyleno.Virt.PerformanceCounterMonitor.Monitor
                         }
                         else
                         {
-                            var cnt = buf.Count;
-                            buf.Add($"{cnt}:{_host.Name}", _host);
+                            buf.Add($"{buf.Count}:{_host.Name}", _host);
                         }
                     }
                     catch (System.Exception e)
