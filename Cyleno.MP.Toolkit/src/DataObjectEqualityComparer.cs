@@ -70,14 +70,14 @@ namespace Cyleno.MP.Toolkit
                 if (valLeft is IEnumerable<IDataObject>)
                 {
                     var seqLeft = valLeft as IEnumerable<IDataObject> ?? Enumerable.Empty<IDataObject>();
-                    var seqRigt = valRight as IEnumerable<IDataObject> ?? Enumerable.Empty<IDataObject>();
+                    var seqRight = valRight as IEnumerable<IDataObject> ?? Enumerable.Empty<IDataObject>();
 
-                    if (seqLeft.Count() != seqRigt.Count())
+                    if (seqLeft.Count() != seqRight.Count())
                     {
                         return false;
                     }
 
-                    foreach (var tup in EnumerableExtensions.EnumerateCollectionPair(seqLeft, seqRigt))
+                    foreach (var tup in EnumerableExtensions.EnumerateCollectionPair(seqLeft, seqRight))
                     {
                         if (!Instance.Equals(tup.Left, tup.Right))
                         {

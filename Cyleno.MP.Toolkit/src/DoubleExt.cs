@@ -14,9 +14,7 @@ namespace Cyleno.MP.Toolkit
         /// </summary>
         public static string Serialize(double value)
         {
-            var culture = CultureInfo.InvariantCulture;
-
-            return value.ToString("r", culture);
+            return value.ToString("r", CultureInfo.InvariantCulture);
         }
 
         /// <summary>
@@ -29,9 +27,7 @@ namespace Cyleno.MP.Toolkit
                 return double.NaN;
             }
 
-            var culture = CultureInfo.InvariantCulture;
-
-            return double.Parse(value, culture);
+            return double.Parse(value, CultureInfo.InvariantCulture);
         }
     }
 }

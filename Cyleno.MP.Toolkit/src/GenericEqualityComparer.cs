@@ -6,8 +6,8 @@ namespace Cyleno.MP.Toolkit
     /// Base comparer that handles reference equality and nulls, and gives each concrete comparer a
     /// shared Instance created through its parameterless constructor.
     /// </summary>
-    public abstract class GenericEqualityComparer<T, TComparrerType> : IEqualityComparer<T>
-        where TComparrerType : IEqualityComparer<T>, new()
+    public abstract class GenericEqualityComparer<T, TComparerType> : IEqualityComparer<T>
+        where TComparerType : IEqualityComparer<T>, new()
     {
         public static readonly IEqualityComparer<T> Instance;
 
@@ -15,7 +15,7 @@ namespace Cyleno.MP.Toolkit
         {
             // This runs once per closed generic type, so each concrete comparer gets its own
             // singleton.
-            Instance = new TComparrerType();
+            Instance = new TComparerType();
         }
 
         protected GenericEqualityComparer()
